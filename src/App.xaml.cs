@@ -1,0 +1,8 @@
+using System.Windows;
+
+namespace BelnoVio
+{
+    public partial class App : Application
+    {
+    }
+}
