@@ -14,6 +14,7 @@ namespace BelnoVio
         public MainWindow()
         {
             InitializeComponent();
+            DataContext = new ViewModel.MainViewModel();
         }
     }
 }
