@@ -125,9 +125,11 @@ namespace BelnoVio.ViewModel
                 RaisePropertyChanged("PollingPeriod");
                 // Every assignment writes straight to the file, including the one made in the
                 // constructor while loading, so an existing value is saved back unchanged on
-                // startup.
-                AddUpdateAppSettings("PollingPeriod", _pollingPeriod.ToString());
-                Status = String.Format("Polling Period updated to {0}", _pollingPeriod);
+                // startup. A failed write keeps its error in Status.
+                if (AddUpdateAppSettings("PollingPeriod", _pollingPeriod.ToString()) == true)
+                {
+                    Status = String.Format("Polling Period updated to {0}", _pollingPeriod);
+                }
             }
             get
             {
@@ -218,11 +220,12 @@ namespace BelnoVio.ViewModel
             }
             catch (ConfigurationErrorsException ex)
             {
-                Status = "Error exception: " + ex.ToString();
+                // Only read while loading, when the Status setter drops messages, so set the field.
+                _status = "Error exception: " + ex.ToString();
             }
             return result;
         }
-        private void AddUpdateAppSettings(string key, string value)
+        private bool AddUpdateAppSettings(string key, string value)
         {
             try
             {
@@ -243,48 +246,49 @@ namespace BelnoVio.ViewModel
                 // copy so later reads see the new value.
                 configFile.Save(ConfigurationSaveMode.Modified);
                 ConfigurationManager.RefreshSection(configFile.AppSettings.SectionInformation.Name);
+                return true;
             }
             catch (ConfigurationErrorsException ex)
             {
                 Status = "Error exception: " + ex.ToString();
+                return false;
             }
         }
         /// <summary>
         /// The command parameter names the key to save; unknown names save nothing and report an
-        /// invalid parameter. Errors from the write still end with a success status, because this
-        /// line overwrites the error message.
+        /// invalid parameter. A failed write leaves its error message in Status.
         /// </summary>
         public void Save(string parameter)
         {
             String result = "updated sucessfully";
+            bool saved = true;
             switch (parameter)
             {
                 case "URL":
-                    AddUpdateAppSettings(parameter, URL);
+                    saved = AddUpdateAppSettings(parameter, URL);
                     break;
                 case "Token":
-                    AddUpdateAppSettings(parameter, Token);
+                    saved = AddUpdateAppSettings(parameter, Token);
                     break;
                 case "Username":
-                    AddUpdateAppSettings(parameter, Username);
+                    saved = AddUpdateAppSettings(parameter, Username);
                     break;
                 case "Password":
-                    AddUpdateAppSettings(parameter, Password);
+                    saved = AddUpdateAppSettings(parameter, Password);
                     break;
                 case "Location":
-                    AddUpdateAppSettings(parameter, Location);
+                    saved = AddUpdateAppSettings(parameter, Location);
                     break;
                 default: result = "Invalid parameter"; break;
             }
-            Status = parameter + " " + result;
+            if (saved == true) { Status = parameter + " " + result; }
         }
         public String Status
         {
             set
             {
-                // Status writes during construction are dropped, so config read errors raised
-                // while loading are never shown; only messages after IsInitialising returns false
-                // reach the window.
+                // Status writes during construction are dropped; a read error while loading is
+                // kept by ReadAppSettings, which sets the field itself.
                 if (IsInitialising == true) { return; }
                 _status = value;
                 RaisePropertyChanged("Status");

@@ -92,14 +92,18 @@ namespace BelnoVio.Tests
         }
 
         [Fact]
-        public void MalformedFileReportsTheErrorAfterOpening()
+        public void MalformedFileReportsTheError()
         {
             File.WriteAllText(ConfigPath, "<configuration><appSettings>");
+            Assert.StartsWith("Error exception: ", new MainViewModel().Status);
+
+            WriteConfig();
             var vm = new MainViewModel();
-            Assert.Null(vm.Status);
+            File.WriteAllText(ConfigPath, "<configuration><appSettings>");
 
-            vm.Logging = "On";
-
+            vm.SaveCommand.Execute("URL");
+            Assert.StartsWith("Error exception: ", vm.Status);
+            vm.PollingPeriod = 45;
             Assert.StartsWith("Error exception: ", vm.Status);
         }
     }
